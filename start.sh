@@ -32,10 +32,17 @@ http {
   }
 }
 EOF
-fastcgi-mono-server4 /applications=/:"$root"/ /socket=tcp:127.0.0.1:"$fport" &
-mono=$!
+serve() { fastcgi-mono-server4 /applications=/:"$root"/ /socket=tcp:127.0.0.1:"$fport" & mono=$!; }
+serve
 nginx -e "$run/error.log" -c "$run/nginx.conf" &
 web=$!
 trap 'kill $mono $web 2>/dev/null; rm -rf "$run"' EXIT INT TERM
 echo "serving $root at http://127.0.0.1:$port/"
-wait
+# As IIS does, restart the application when web.config is saved: Mono keeps the old settings
+# when a page saves it through the configuration API.
+seen=$(stat -c %y "$root/web.config")
+while kill -0 $web 2>/dev/null; do
+  sleep 1
+  now=$(stat -c %y "$root/web.config")
+  if [ "$now" != "$seen" ]; then seen=$now; kill $mono; wait $mono || true; serve; fi
+done

@@ -47,10 +47,14 @@ class Site:
         return s
 
     def get(self, s, path, **kw):
-        return s.get(self.url + path, **kw)
+        r = s.get(self.url + path, **kw)
+        r.encoding = "utf-8"
+        return r
 
     def post(self, s, path, data, **kw):
-        return s.post(self.url + path, data=data, **kw)
+        r = s.post(self.url + path, data=data, **kw)
+        r.encoding = "utf-8"
+        return r
 
     def captcha(self, s):
         self.get(s, "/ValidateCode.ashx")
@@ -73,6 +77,16 @@ class Site:
         s = self.browser()
         assert "GBlog v2" in self.login(s).text
         return s
+
+    def category(self, s, name):
+        return self.postback(s, "/gblog/Gmclass.aspx", {"addclassname": name})
+
+    def article(self, s, classid, title, **fields):
+        fields.update(classs=str(classid), title=title)
+        return self.postback(s, "/gblog/Gmadd.aspx", fields)
+
+    def exists(self, path):
+        return os.path.exists(os.path.join(self.root, path))
 
 
 @pytest.fixture(scope="module")

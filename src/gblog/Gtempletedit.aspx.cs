@@ -32,13 +32,13 @@ namespace Gblog2.gblog
                     for (int i = 0; i < files.Length; i++)
                     {
                         FileInfo file = files[i];
-                        if (file.ToString() != Request.QueryString["templet"])
+                        if (file.Name != Request.QueryString["templet"])
                         {
-                            Temstr.Append("<a href=\"?templet=" + file.ToString() + "\" class=\"btn btn-large btn-primary disabled\" style=\"margin:2px;\">" + file.ToString() + "</a>");
+                            Temstr.Append("<a href=\"?templet=" + file.Name + "\" class=\"btn btn-large btn-primary disabled\" style=\"margin:2px;\">" + file.Name + "</a>");
                         }
                         else
                         {
-                            Temstr.Append("<a href=\"#\" class=\"btn btn-large disabled\" style=\"margin:2px;\">" + file.ToString() + "</a>");
+                            Temstr.Append("<a href=\"#\" class=\"btn btn-large disabled\" style=\"margin:2px;\">" + file.Name + "</a>");
                         }
                     }
                     Label1.Text = Temstr.ToString() + " ";
