@@ -273,26 +273,41 @@ public class RssHandler : IHttpHandler
 
     public void ProcessRequest(HttpContext context)
     {
+        string SiteTitle = HttpUtility.HtmlEncode(ConfigurationManager.AppSettings["SiteTitle"].ToString());
+        string SiteUrl = ConfigurationManager.AppSettings["SiteUrl"].ToString();
+        string GxmlWritePath = ConfigurationManager.AppSettings["GxmlWritePath"].ToString();
+        string GxmlWriteName = ConfigurationManager.AppSettings["GxmlWriteName"].ToString();
+        string GxmlWriteTypes = ConfigurationManager.AppSettings["GxmlWriteTypes"].ToString();
         context.Response.ContentType = "text/xml";
         string xml = "";
         xml += "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
         xml += "<rss version=\"2.0\">";
         xml += "<channel>";
-        xml += "<title>#</title>";
-        xml += "<link>http://</link>";
-        xml += "<copyright>Copyright (c) </copyright>";
+        xml += "<title>" + SiteTitle + "</title>";
+        xml += "<link>" + SiteUrl + "</link>";
+        xml += "<copyright>Copyright (c) " + SiteTitle + "</copyright>";
         xml += "<description>Latest 20 threads</description>";
         xml += "<generator>D</generator>";
-        xml += "<pubDate>Fri, 27 Mar 2009 16:21:08 GMT</pubDate>";
+        xml += "<pubDate>" + DateTime.Now.ToUniversalTime().ToString("r") + "</pubDate>";
         xml += "<ttl>60</ttl>";
-        xml += "<item>";
-        xml += "<title>1</title>";
-        xml += "<link>http://www.blog.example</link> ";
-        xml += "<description><![CDATA[中华人民共和国]]></description>";
-        xml += "<copyright>示例作者制造</copyright>";
-        xml += "<pubDate>2</pubDate>";
-        xml += "<comments>http://www.blog.example</comments>";
-        xml += "</item>";
+        OleDbConnection con = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(ConfigurationManager.AppSettings["GxmlDataPath"].ToString()));
+        OleDbCommand com = new OleDbCommand("SELECT top 20 * FROM gblogdata order by ID desc", con);
+        con.Open();
+        OleDbDataReader dr = com.ExecuteReader();
+        while (dr.Read())
+        {
+            string url = SiteUrl.TrimEnd('/') + GxmlWritePath + "/" + dr["classid"].ToString() + "/" + GxmlWriteName + dr["ID"].ToString() + "." + GxmlWriteTypes;
+            xml += "<item>";
+            xml += "<title>" + HttpUtility.HtmlEncode(dr["title"].ToString()) + "</title>";
+            xml += "<link>" + url + "</link>";
+            xml += "<description><![CDATA[" + dr["description"].ToString() + "]]></description>";
+            xml += "<copyright>" + HttpUtility.HtmlEncode(dr["author"].ToString()) + "</copyright>";
+            xml += "<pubDate>" + Convert.ToDateTime(dr["pubDate"]).ToUniversalTime().ToString("r") + "</pubDate>";
+            xml += "<comments>" + url + "</comments>";
+            xml += "</item>";
+        }
+        dr.Close();
+        con.Close();
         xml += "</channel>";
         xml += "</rss>";
         context.Response.Write(xml);

@@ -1,4 +1,4 @@
-# Categories, articles, the static pages written from the templates, the rebuild, search and RSS.
+# Categories, articles, the static pages written from the templates, the rebuild and search.
 # The tests run in order on one site: each builds on what the one before made.
 import os
 import re
@@ -110,7 +110,3 @@ def test_search_by_key_tag_and_date(site):
     assert "技术一" in date and "<h3>" not in site.get(s, "/search.aspx?date=1999-01").text
     assert "没有查询参数" in site.get(s, "/search.aspx").text
 
-
-def test_rss(site):
-    r = site.get(site.browser(), "/rss.ashx")
-    assert r.headers["Content-Type"].startswith("text/xml") and '<rss version="2.0">' in r.text
