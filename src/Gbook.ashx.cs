@@ -67,7 +67,7 @@ namespace Gblog2
                 }
                 else
                 {
-                    wid = System.Convert.ToInt32(context.Request.Form["wid"]);
+                    int.TryParse(context.Request.Form["wid"], out wid);
                     if (string.IsNullOrEmpty(context.Request.Form["aid"]))
                     {
                         mstr = "SELECT top " + Gwtop + " * FROM book where id<" + wid + " order by id desc";
@@ -105,7 +105,7 @@ namespace Gblog2
                         if (reader["gccontent"].ToString() != "")
                         {
                             //判断是否qq
-                            if (reader["ghead"].ToString().Trim().Substring(0, 12) != "http://qzapp")
+                            if (!reader["ghead"].ToString().Trim().StartsWith("http://qzapp"))
                             {
                                 sb.Append(divstring.Replace("@$头像$@", headHtml).Replace("@$昵称$@", nameHtml).Replace("@$留言内容$@", reader["gcontent"].ToString()).Replace("@$留言时间$@", reader["gtime"].ToString()).Replace("@$留言ID$@", reader["id"].ToString()).Replace("@$留言主页$@", siteHtml).Replace("@$来源类型$@", "网站留言").Replace("@$留言管理$@", "<br><br><span class=\"ccontent\">管理员回复；" + reader["gccontent"].ToString() + "</span>"));
                             }
@@ -116,7 +116,7 @@ namespace Gblog2
                         }
                         else
                         {
-                            if (reader["ghead"].ToString().Trim().Substring(0, 12) != "http://qzapp")
+                            if (!reader["ghead"].ToString().Trim().StartsWith("http://qzapp"))
                             {
                                 sb.Append(divstring.Replace("@$头像$@", headHtml).Replace("@$昵称$@", nameHtml).Replace("@$留言内容$@", reader["gcontent"].ToString()).Replace("@$留言时间$@", reader["gtime"].ToString()).Replace("@$留言ID$@", reader["id"].ToString()).Replace("@$留言主页$@", siteHtml).Replace("@$来源类型$@", "网站留言").Replace("@$留言管理$@", ""));
                             }
@@ -144,11 +144,15 @@ namespace Gblog2
                 catch (Exception err)
                 {
                     strtmp = err.Message;
+                    context.Response.Write(strtmp);
                 }
                 finally
                 {
                     //资源释放
-                    reader.Close();
+                    if (reader != null)
+                    {
+                        reader.Close();
+                    }
                     connection.Close();
                 }
 
@@ -162,15 +166,18 @@ namespace Gblog2
                 //权限来自站内，判断域名不重复就可以了。
                 string curl = Convert.ToString(context.Request.ServerVariables["HTTP_REFERER"]);
                 string zurl = Convert.ToString(context.Request.ServerVariables["SERVER_NAME"]);
-                int urllen = zurl.Length;
-                if (curl.Substring(7, urllen) != zurl)
+                Uri curi;
+                if (!Uri.TryCreate(curl, UriKind.Absolute, out curi) || !string.Equals(curi.Host, zurl, StringComparison.OrdinalIgnoreCase))
                 {
                     context.Response.Write("<li><p>无效信息，来源无法判定!</p></li>");
                 }
                 else
                 {
 
-                    if (context.Request.Form["txt_check"] == context.Request.Cookies["ValidateCode"].Value)
+                    //验证码存于服务器端 Session，用过即清除
+                    string code = context.Session["ValidateCode"] as string;
+                    context.Session.Remove("ValidateCode");
+                    if (code != null && context.Request.Form["txt_check"] == code)
                     {
                         //增加个人网址信息
                         string gsite = context.Request.Form["site"];
@@ -251,7 +258,7 @@ namespace Gblog2
                         }
                         //获取ip
                         string gip;
-                        if (context.Request.ServerVariables["HTTP_VIA"] != null)
+                        if (context.Request.ServerVariables["HTTP_VIA"] != null && context.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null)
                         {
                             gip = context.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
                         }
@@ -266,21 +273,27 @@ namespace Gblog2
 
                         string connectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(datapath);
                         OleDbConnection con = new OleDbConnection(connectionString);
-                        con.Open();
+                        try
+                        {
+                            con.Open();
 
-                        //插入数据
-                        string str = "insert into book(gaid,gusermail,ghead,gname,gcontent,gip,gtime,site) values(?,?,?,?,?,?,?,?)";
-                        OleDbCommand cmd = new OleDbCommand(str, con);
-                        cmd.Parameters.AddWithValue("@gaid", System.Convert.ToInt32(sid));
-                        cmd.Parameters.AddWithValue("@gusermail", gemail);
-                        cmd.Parameters.AddWithValue("@ghead", gface ?? "");
-                        cmd.Parameters.AddWithValue("@gname", guser);
-                        cmd.Parameters.AddWithValue("@gcontent", gcontent);
-                        cmd.Parameters.AddWithValue("@gip", gip);
-                        cmd.Parameters.AddWithValue("@gtime", gtime);
-                        cmd.Parameters.AddWithValue("@site", gsite);
-                        cmd.ExecuteNonQuery();
-                        con.Close();
+                            //插入数据
+                            string str = "insert into book(gaid,gusermail,ghead,gname,gcontent,gip,gtime,site) values(?,?,?,?,?,?,?,?)";
+                            OleDbCommand cmd = new OleDbCommand(str, con);
+                            cmd.Parameters.AddWithValue("@gaid", System.Convert.ToInt32(sid));
+                            cmd.Parameters.AddWithValue("@gusermail", gemail);
+                            cmd.Parameters.AddWithValue("@ghead", gface ?? "");
+                            cmd.Parameters.AddWithValue("@gname", guser);
+                            cmd.Parameters.AddWithValue("@gcontent", gcontent);
+                            cmd.Parameters.AddWithValue("@gip", gip);
+                            cmd.Parameters.AddWithValue("@gtime", gtime);
+                            cmd.Parameters.AddWithValue("@site", gsite);
+                            cmd.ExecuteNonQuery();
+                        }
+                        finally
+                        {
+                            con.Close();
+                        }
 
                         //返回信息
                         context.Response.Write("<div class=\"cmtlisttop\"><div class=\"face\"><img class=\"tooltip faceimg\" src=\"" + HttpUtility.HtmlEncode(gface) + "\" /></div><div class=\"cmtlistc\"><div class=\"cmtlisttxt\">" + gcontent + "</div></div><div class=\"cle\"></div></div>");

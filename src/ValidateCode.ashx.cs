@@ -3,18 +3,19 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Web;
+using System.Web.SessionState;
 
 namespace Gblog2
 {
     /// <summary>
-    /// 验证码：随机生成，存入 ValidateCode Cookie，并以 PNG 图片显示
+    /// 验证码：随机生成，存入 Session["ValidateCode"]，并以 PNG 图片显示
     /// </summary>
-    public class ValidateCode : IHttpHandler
+    public class ValidateCode : IHttpHandler, IRequiresSessionState
     {
         public void ProcessRequest(HttpContext context)
         {
             string code = new Random().Next(1000, 10000).ToString();
-            context.Response.Cookies.Add(new HttpCookie("ValidateCode", code));
+            context.Session["ValidateCode"] = code;
             context.Response.Cache.SetCacheability(HttpCacheability.NoCache);
             context.Response.ContentType = "image/png";
             using (Bitmap image = new Bitmap(56, 22))

@@ -58,7 +58,7 @@ namespace Gblog2
                     }
                     else
                     {
-                        id = Convert.ToInt32(Request.QueryString["wid"]);
+                        int.TryParse(Request.QueryString["wid"], out id);
                         k = "SELECT top " + GxmlPages + " * FROM gblogdata where title like ? and id<" + id + " or description like ? and id<" + id + " order by id desc";
                     }
                     OleDbConnection con = new OleDbConnection(strCnn); //创建Connection对象
@@ -99,10 +99,14 @@ namespace Gblog2
                     catch (Exception error)
                     {
                         val = error.Message;
+                        Label1.Text = HttpUtility.HtmlEncode(val);
                     }
                     finally
                     {
-                        dr.Close();
+                        if (dr != null)
+                        {
+                            dr.Close();
+                        }
                         con.Close(); //完成后关闭
 
                     }
@@ -123,7 +127,7 @@ namespace Gblog2
                     }
                     else
                     {
-                        id = Convert.ToInt32(Request.QueryString["wid"]);
+                        int.TryParse(Request.QueryString["wid"], out id);
                         k = "SELECT top " + GxmlPages + " * FROM gblogdata where tags like ? and ID<" + id + " order by id desc";
                     }
                     OleDbConnection con = new OleDbConnection(strCnn); //创建Connection对象
@@ -163,10 +167,14 @@ namespace Gblog2
                     catch (Exception error)
                     {
                         val = error.Message;
+                        Label1.Text = HttpUtility.HtmlEncode(val);
                     }
                     finally
                     {
-                        dr.Close();
+                        if (dr != null)
+                        {
+                            dr.Close();
+                        }
                         con.Close(); //完成后关闭
                     }
 
@@ -187,7 +195,7 @@ namespace Gblog2
                     }
                     else
                     {
-                        id = Convert.ToInt32(Request.QueryString["wid"]);
+                        int.TryParse(Request.QueryString["wid"], out id);
                         k = "SELECT top " + GxmlPages + " * FROM gblogdata where pubDate like ? and id<" + id + " order by id desc";
                     }
                     OleDbConnection con = new OleDbConnection(strCnn); //创建Connection对象
@@ -228,10 +236,14 @@ namespace Gblog2
                     catch (Exception error)
                     {
                         val = error.Message;
+                        Label1.Text = HttpUtility.HtmlEncode(val);
                     }
                     finally
                     {
-                        dr.Close();
+                        if (dr != null)
+                        {
+                            dr.Close();
+                        }
                         con.Close(); //完成后关闭
 
                     }

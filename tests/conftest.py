@@ -18,6 +18,7 @@ class Site:
     def __init__(self, tmp):
         self.root = os.path.join(tmp, "src")
         shutil.copytree(os.path.join(REPO, "src"), self.root, ignore=shutil.ignore_patterns("obj", "*.db"))
+        shutil.copy(os.path.join(HERE, "captcha.aspx"), self.root)
         port = free_port()
         self.url = "http://127.0.0.1:%d" % port
         self.proc = subprocess.Popen(["bash", os.path.join(REPO, "start.sh"), self.root, str(port), str(free_port())],
@@ -57,8 +58,9 @@ class Site:
         return r
 
     def captcha(self, s):
+        """Loads the image, then reads the code it shows, as a reader of the image does."""
         self.get(s, "/ValidateCode.ashx")
-        return s.cookies["ValidateCode"]
+        return self.get(s, "/captcha.aspx").text.strip()
 
     def postback(self, s, path, fields, button="Button1"):
         """Loads a page, then posts its form back with its hidden fields, the given fields and the button."""

@@ -73,8 +73,10 @@ def test_rename_and_delete_category(site):
     site.category(s, "临时")
     site.article(s, 3, "临时文章")
     assert site.exists("html/3/view_13.html")
-    r = site.post(s, "/gblog/Gconfigin.ashx?a=editclass&classoid=3", {"classname": "改名"})
-    assert alert(r.text) == "分类修改成功!" and "改名" in site.file("gblog/plugin/navigation.html")
+    r = site.post(s, "/gblog/Gconfigin.ashx?a=editclass&classoid=3", {"classname": "改名&新"})
+    assert alert(r.text) == "分类修改成功!" and "改名&新" in site.file("gblog/plugin/navigation.html")
+    site.article(s, 3, "改名后的文章")
+    assert site.exists("html/3/view_14.html")
     assert alert(site.get(s, "/gblog/Gconfigin.ashx?a=delclass&classoid=3").text) == "删除分类及相关文章成功!"
     assert not site.exists("html/3") and "改名" not in site.file("gblog/plugin/classoption.html")
     assert "临时文章" not in site.get(s, "/search.aspx?key=临时").text
@@ -82,8 +84,10 @@ def test_rename_and_delete_category(site):
 
 def test_delete_article(site):
     s = site.admin()
-    r = site.get(s, "/gblog/Gconfigin.ashx?a=delaxml&aid=2&page=1&classid=1")
-    assert alert(r.text) == "删除文章成功!"
+    r = site.get(s, "/gblog/Gconfigin.ashx?a=delaxml&aid=2&page=1&classid=9")
+    assert alert(r.text) == "错误，缺少内部数量参数!" and "删除文章成功" not in r.text and site.exists("html/1/view_2.html")
+    r = site.get(s, "/gblog/Gconfigin.ashx?a=delaxml&aid=2&page=1'x&classid=1")
+    assert alert(r.text) == "删除文章成功!" and "page=1%27x'" in r.text
     assert not site.exists("html/1/view_2.html")
     assert "[ID:2]" not in site.get(s, "/gblog/Gmlists.aspx?classid=1&page=1").text
 
@@ -110,3 +114,13 @@ def test_search_by_key_tag_and_date(site):
     assert "技术一" in date and "<h3>" not in site.get(s, "/search.aspx?date=1999-01").text
     assert "没有查询参数" in site.get(s, "/search.aspx").text
 
+
+def test_search_without_database(site):
+    db = os.path.join(site.root, "App_Data/gblog.db")
+    os.rename(db, db + ".away")
+    try:
+        for query in ["key=技术", "tag=丙", "date=2026"]:
+            r = site.get(site.browser(), "/search.aspx?" + query)
+            assert r.status_code == 200 and "查询结果" in r.text and "<h3>" not in r.text
+    finally:
+        os.replace(db + ".away", db)

@@ -84,3 +84,31 @@ def test_moderation_pages_by_gwtop(site, reader):
     assert first.count('class="comment"') == 10 and more
     rest = site.get(s, "/gblog/gbookadmin.aspx?wid=" + more.group(1)).text
     assert rest.count('class="comment"') == 1 and "张三" in rest and "加载更多" not in rest
+
+
+def test_comment_code_referer_and_qq_head(site, reader):
+    fresh = site.browser()
+    data = {"action": "addsave", "aid": "2", "buser": "赵六", "bemail": "zl@example.com", "site": "", "content": "新的",
+            "txt_check": ""}
+    assert site.post(fresh, "/Gbook.ashx", data).text == "验证码错误!"
+    data["txt_check"] = site.captcha(fresh)
+    assert "新的" in site.post(fresh, "/Gbook.ashx", data).text
+    assert site.post(fresh, "/Gbook.ashx", data).text == "验证码错误!"
+    assert "无效信息" in site.post(site.browser(referer=False), "/Gbook.ashx", data).text
+    secure = site.browser(referer=False)
+    secure.headers["Referer"] = "https://127.0.0.1/html/1/view_2.html"
+    assert "安全" in comment(site, secure, aid="2", buser="钱七", content="安全")
+    comment(site, reader, aid="2", qquser="王五", content="空间来的")
+    listed = site.post(reader, "/Gbook.ashx", {"action": "list", "aid": "2"}).text
+    assert re.findall(r'<a class="name" href="[^"]*">([^<]*)</a>', listed) == ["王五", "钱七", "赵六"]
+
+
+def test_moderation_shows_markup_as_text(site, reader):
+    comment(site, reader, buser="<i>小明</i>")
+    s = site.admin()
+    assert "&lt;i&gt;小明&lt;/i&gt; [127.0.0.1]" in site.get(s, "/gblog/gbookadmin.aspx").text
+    form = site.get(s, "/gblog/gbookadmin.ashx?action=cc&id=1<b>").text
+    assert 'name="gccontent"' in form and "<b>" not in form
+    bare = site.browser(referer=False)
+    bare.cookies.update(s.cookies)
+    assert "无效信息" in site.get(bare, "/gblog/gbookadmin.ashx?action=yes&id=1").text

@@ -1,13 +1,13 @@
 # The captcha, the login, the admin home, the session page and the logout.
 import pytest
-from conftest import alert
+from conftest import alert, USER, PASSWORD
 
 
-def test_captcha_sets_cookie_and_draws_png(site):
+def test_captcha_draws_png_and_keeps_its_code_on_the_server(site):
     s = site.browser()
     r = site.get(s, "/ValidateCode.ashx")
     assert r.headers["Content-Type"] == "image/png" and r.content[:4] == b"\x89PNG"
-    assert s.cookies["ValidateCode"].isdigit()
+    assert "ValidateCode" not in s.cookies
     assert "ValidateCode.ashx" in site.get(s, "/gblog/Glogin.aspx").text
 
 
@@ -34,6 +34,16 @@ def test_login_refusals(site, fields, message):
     r = site.login(s, **fields)
     assert alert(r.text) == message
     assert site.get(s, "/gblog/SessionTime.aspx").url.endswith("/gblog/Glogin.aspx")
+
+
+def test_login_code_is_needed_and_used_once(site):
+    s = site.browser()
+    fields = {"SiteUser": USER, "Password": PASSWORD, "CheckCode": ""}
+    assert alert(site.postback(s, "/gblog/Glogin.aspx", fields).text) == "验证码错误!"
+    fields.update(Password="wrong", CheckCode=site.captcha(s))
+    assert alert(site.postback(s, "/gblog/Glogin.aspx", fields).text) == "密码错误!"
+    fields["Password"] = PASSWORD
+    assert alert(site.postback(s, "/gblog/Glogin.aspx", fields).text) == "验证码错误!"
 
 
 def test_logout_ends_session(site):

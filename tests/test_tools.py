@@ -1,6 +1,8 @@
 # Settings and password, custom lists, tags and dates, and the template editor.
 import html
+import os
 import re
+import sqlite3
 import time
 from conftest import alert
 
@@ -61,6 +63,22 @@ def test_custom_list_refusals(site):
     assert diyin(site, s, WritePath="") == "调用文件路径不能为空!"
     assert diyin(site, s, EndNodes="five") == "参数非数字!"
     assert site.file("gblog/plugin/diyin.xml").count("<diyin>") == 1
+
+
+def test_generation_stops_at_a_bad_row(site):
+    s = site.admin()
+    db = sqlite3.connect(os.path.join(site.root, "App_Data/gblog.db"))
+    date = db.execute("select pubDate from gblogdata where ID=1").fetchone()[0]
+    db.execute("update gblogdata set pubDate='2026' where ID=1")
+    db.commit()
+    try:
+        for path in ["/gblog/Gmindexlist.ashx?page=1&classs=1", "/gblog/Gmpagelist.ashx?page=1&pageend=1&classs=1&all=y"]:
+            r = site.get(s, path, allow_redirects=False)
+            assert r.status_code == 200 and "startIndex" in r.text
+    finally:
+        db.execute("update gblogdata set pubDate=? where ID=1", (date,))
+        db.commit()
+        db.close()
 
 
 def test_template_editor(site):

@@ -26,7 +26,10 @@ namespace Gblog2.gblog
         }
         protected void Button1_Click(object sender, EventArgs e)
         {
-            if (CheckCode.Text == Request.Cookies["ValidateCode"].Value)
+            //验证码存于服务器端 Session，用过即清除
+            string code = Session["ValidateCode"] as string;
+            Session.Remove("ValidateCode");
+            if (code != null && CheckCode.Text == code)
             {
                 if (SiteUser.Text.Length == 0)
                 {
@@ -105,7 +108,7 @@ namespace Gblog2.gblog
         protected void Page_Load(object sender, EventArgs e)
         {
             string siteuser = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != siteuser)
+            if (!object.Equals(Session["Username"], siteuser))
             {
                 Response.Redirect("Glogin.aspx");
             }
@@ -255,9 +258,9 @@ namespace Gblog2.gblog
                 builder.Append("<plugin><pluginName>自定义分类调用"
                     + node.SelectSingleNode("diyinid").InnerText
                     + "</pluginName><pluginPath>"
-                    + node.SelectSingleNode("WritePath").InnerText
+                    + System.Security.SecurityElement.Escape(node.SelectSingleNode("WritePath").InnerText)
                     + "</pluginPath><pluginLabel>"
-                    + node.SelectSingleNode("pluginLabel").InnerText
+                    + System.Security.SecurityElement.Escape(node.SelectSingleNode("pluginLabel").InnerText)
                     + "</pluginLabel><pluginVer>N/A</pluginVer></plugin>");
 
             }
@@ -302,7 +305,7 @@ namespace Gblog2.gblog
         protected void Page_Load(object sender, EventArgs e)
         {
             string siteuser = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != siteuser)
+            if (!object.Equals(Session["Username"], siteuser))
             {
                 Response.Redirect("Glogin.aspx");
             }
@@ -427,6 +430,7 @@ namespace Gblog2.gblog
                     catch (Exception ex)
                     {
                         string dealErr = ex.Message;
+                        Label1.Text = HttpUtility.HtmlEncode(dealErr);
                     }
                     finally
                     {
@@ -457,7 +461,7 @@ namespace Gblog2.gblog
         protected void Page_Load(object sender, EventArgs e)
         {
             string siteuser = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != siteuser)
+            if (!object.Equals(Session["Username"], siteuser))
             {
                 Response.Redirect("Glogin.aspx");
             }
@@ -524,7 +528,7 @@ namespace Gblog2.gblog
         {
 
             string siteuser = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != siteuser)
+            if (!object.Equals(Session["Username"], siteuser))
             {
                 Response.Redirect("Glogin.aspx");
             }
@@ -558,13 +562,20 @@ namespace Gblog2.gblog
             //打开ACCESS数据库
             string connectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Server.MapPath(GxmlDataPath);
             OleDbConnection con = new OleDbConnection(connectionString);
-            //打开数据库连接
-            con.Open();
-            string consql = "insert into gblogpages(classid,classnums,classname) values(?,'0',?)";
-            OleDbCommand cmdD = new OleDbCommand(consql, con);
-            cmdD.Parameters.AddWithValue("?", Convert.ToInt32(count));
-            cmdD.Parameters.AddWithValue("?", addclassname.Text.Trim());
-            cmdD.ExecuteNonQuery();
+            try
+            {
+                //打开数据库连接
+                con.Open();
+                string consql = "insert into gblogpages(classid,classnums,classname) values(?,'0',?)";
+                OleDbCommand cmdD = new OleDbCommand(consql, con);
+                cmdD.Parameters.AddWithValue("?", Convert.ToInt32(count));
+                cmdD.Parameters.AddWithValue("?", addclassname.Text.Trim());
+                cmdD.ExecuteNonQuery();
+            }
+            finally
+            {
+                con.Close();
+            }
             #endregion
             #region 生成分类文件(HTML,XML)
 
@@ -589,7 +600,7 @@ namespace Gblog2.gblog
                 + "</a></li>");
                 builder2.Append("<plugin>"
                     + "<pluginName>"
-                    + node.SelectSingleNode("classname").InnerText
+                    + System.Security.SecurityElement.Escape(node.SelectSingleNode("classname").InnerText)
                     + "</pluginName>"
                     + "<pluginPath>"
                     + "plugin/class"

@@ -35,7 +35,7 @@ namespace Gblog2.gblog
         {
 
             object configUser = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != configUser)
+            if (!object.Equals(Session["Username"], configUser))
             {
                 Response.Redirect("Glogin.aspx");
             }

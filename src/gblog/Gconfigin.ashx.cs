@@ -17,7 +17,7 @@ namespace Gblog2.gblog
         {
             //-----------------
             Object IsSession = ConfigurationManager.AppSettings["GxmlUser"];
-            if (context.Session["Username"] != IsSession)
+            if (!object.Equals(context.Session["Username"], IsSession))
             {
                 context.Response.Redirect("Glogin.aspx");
                 return;
@@ -42,6 +42,11 @@ namespace Gblog2.gblog
                 xmldoc.Load(context.Server.MapPath("plugin/class.xml"));
                 XmlNodeList xmlnode = xmldoc.SelectNodes("classes/class[classid='" + context.Request.QueryString["classoid"] + "']");
                 XmlNode xn = xmlnode.Item(0);
+                if (xn == null)
+                {
+                    context.Response.Write("<script>alert('错误！分类不存在！');window.history.back(-1);</script>");
+                    return;
+                }
                 xn["classname"].InnerText = context.Request.Form["classname"];
                 xmldoc.Save(context.Server.MapPath("plugin/class.xml"));
                 //-----------------
@@ -49,13 +54,19 @@ namespace Gblog2.gblog
                 string strKey;
                 strKey = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                 var cn = new OleDbConnection(strKey);
-                cn.Open();
-                string gsql;
-                gsql = "update gblogpages set classname=? where classid=" + Convert.ToInt32(context.Request.QueryString["classoid"]);
-                var cm = new OleDbCommand(gsql, cn);
-                cm.Parameters.AddWithValue("@classname", context.Request.Form["classname"].Trim());
-                cm.ExecuteNonQuery();
-                cn.Close();
+                try
+                {
+                    cn.Open();
+                    string gsql;
+                    gsql = "update gblogpages set classname=? where classid=" + Convert.ToInt32(context.Request.QueryString["classoid"]);
+                    var cm = new OleDbCommand(gsql, cn);
+                    cm.Parameters.AddWithValue("@classname", context.Request.Form["classname"].Trim());
+                    cm.ExecuteNonQuery();
+                }
+                finally
+                {
+                    cn.Close();
+                }
                 //--------------------------更新plugin.xml
                 string templetEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString(); //HTML模板的编码  
                 string writePath = ConfigurationManager.AppSettings["GxmlWritePath"].ToString() + "/"; //生成HTML的路径             
@@ -75,7 +86,7 @@ namespace Gblog2.gblog
                                       "</a></li>");
                         stroption.Append(@"<option value=""" + xnn.SelectSingleNode("classid").InnerText + @""">" +
                                          xnn.SelectSingleNode("classname").InnerText + @"</option>");
-                        strp.Append(@"<plugin><pluginName>" + xnn.SelectSingleNode("classname").InnerText +
+                        strp.Append(@"<plugin><pluginName>" + System.Security.SecurityElement.Escape(xnn.SelectSingleNode("classname").InnerText) +
                                     @"</pluginName><pluginPath>plugin/class" +
                                     xnn.SelectSingleNode("classid").InnerText + @".html</pluginPath><pluginLabel>$分类" +
                                     xnn.SelectSingleNode("classid").InnerText +
@@ -125,6 +136,11 @@ namespace Gblog2.gblog
                 xmldoc.Load(context.Server.MapPath("plugin/class.xml"));
                 XmlNodeList xmlnode = xmldoc.SelectNodes("classes/class[classid='" + context.Request.QueryString["classoid"] + "']");
                 XmlNode xn = xmlnode.Item(0);
+                if (xn == null)
+                {
+                    context.Response.Write("<script>alert('错误！分类不存在！');window.history.back(-1);</script>");
+                    return;
+                }
                 xn.ParentNode.RemoveChild(xn);
                 xmldoc.Save(context.Server.MapPath("plugin/class.xml"));
 
@@ -153,7 +169,7 @@ namespace Gblog2.gblog
                                       "</a></li>");
                         stroption.Append(@"<option value=""" + xnn.SelectSingleNode("classid").InnerText + @""">" +
                                          xnn.SelectSingleNode("classname").InnerText + @"</option>");
-                        strp.Append(@"<plugin><pluginName>" + xnn.SelectSingleNode("classname").InnerText +
+                        strp.Append(@"<plugin><pluginName>" + System.Security.SecurityElement.Escape(xnn.SelectSingleNode("classname").InnerText) +
                                     @"</pluginName><pluginPath>plugin/class" +
                                     xnn.SelectSingleNode("classid").InnerText + @".html</pluginPath><pluginLabel>$分类" +
                                     xnn.SelectSingleNode("classid").InnerText +
@@ -189,17 +205,23 @@ namespace Gblog2.gblog
                 string strKey;
                 strKey = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                 var cn = new OleDbConnection(strKey);
-                cn.Open();
-                string gsql;
-                gsql = "delete from gblogdata where classid=" + Convert.ToInt32(context.Request.QueryString["classoid"]);
-                var cm = new OleDbCommand(gsql, cn);
-                cm.ExecuteNonQuery();
-                //--------删除分类
-                string gsql2;
-                gsql2 = "delete from gblogpages where classid=" + Convert.ToInt32(context.Request.QueryString["classoid"]);
-                var cm2 = new OleDbCommand(gsql2, cn);
-                cm2.ExecuteNonQuery();
-                cn.Close();
+                try
+                {
+                    cn.Open();
+                    string gsql;
+                    gsql = "delete from gblogdata where classid=" + Convert.ToInt32(context.Request.QueryString["classoid"]);
+                    var cm = new OleDbCommand(gsql, cn);
+                    cm.ExecuteNonQuery();
+                    //--------删除分类
+                    string gsql2;
+                    gsql2 = "delete from gblogpages where classid=" + Convert.ToInt32(context.Request.QueryString["classoid"]);
+                    var cm2 = new OleDbCommand(gsql2, cn);
+                    cm2.ExecuteNonQuery();
+                }
+                finally
+                {
+                    cn.Close();
+                }
                 //删文件
                 string delfilepath = context.Server.MapPath(writePath);
                 if (Directory.Exists(delfilepath))   //if true delete then the  dir.
@@ -246,7 +268,6 @@ namespace Gblog2.gblog
                 //
                 string strKey =  "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                 var cn = new OleDbConnection(strKey);
-                cn.Open();
                 //
                 int classnums = -1;
                 string gsql = "SELECT * FROM gblogpages where classid=" + Convert.ToInt32(context.Request.QueryString["classid"]) +
@@ -255,6 +276,7 @@ namespace Gblog2.gblog
                 OleDbDataReader dr = null; //ADO.NET 数据返回
                 try 
                 {
+                    cn.Open();
                     dr = cmd.ExecuteReader(); //采用 dr 库
                     if (dr.Read())
                     {
@@ -266,14 +288,6 @@ namespace Gblog2.gblog
                     return;
                     }
                     classnums -= 1;
-                }
-                catch ( Exception e)
-                {
-                    string err = e.Message;
-                    return;
-                }
-                finally
-                {
                     //删除文章HTML之前执行删除记录
                     string gsql2 = "delete from gblogdata where id=" + Convert.ToInt32(context.Request.QueryString["aid"]);
                     var cm2 = new OleDbCommand(gsql2, cn);
@@ -282,12 +296,23 @@ namespace Gblog2.gblog
                     var cm3 = new OleDbCommand(gsql3, cn);
                     cm3.ExecuteNonQuery();
                     //结束
-
-                    dr.Close(); //关掉 dr 库
-                    cn.Close();
-                    File.Delete(context.Server.MapPath(writePath + "/" + writeName + context.Request.QueryString["aid"] + "." + writeTypes));
-                    context.Response.Write("<script>alert('删除文章成功!');window.location.href ='Gmlists.aspx?classid=" + context.Request.QueryString["classid"] + "&page=" + context.Request.QueryString["page"] + "'</script>");
                 }
+                catch ( Exception e)
+                {
+                    string err = e.Message;
+                    context.Response.Write(err);
+                    return;
+                }
+                finally
+                {
+                    if (dr != null)
+                    {
+                        dr.Close(); //关掉 dr 库
+                    }
+                    cn.Close();
+                }
+                File.Delete(context.Server.MapPath(writePath + "/" + writeName + context.Request.QueryString["aid"] + "." + writeTypes));
+                context.Response.Write("<script>alert('删除文章成功!');window.location.href ='Gmlists.aspx?classid=" + HttpUtility.UrlEncode(context.Request.QueryString["classid"]) + "&page=" + HttpUtility.UrlEncode(context.Request.QueryString["page"]) + "'</script>");
                 
             }
             if (context.Request.QueryString["a"] == "editdiyin") //修改自定义调用
@@ -301,6 +326,11 @@ namespace Gblog2.gblog
                 xmldoc.Load(context.Server.MapPath("plugin/diyin.xml"));
                 XmlNodeList xmlnode = xmldoc.SelectNodes("diyins/diyin[diyinid='" + context.Request.QueryString["diyinid"] + "']");
                 XmlNode xn = xmlnode.Item(0);
+                if (xn == null)
+                {
+                    context.Response.Write("<script>alert('错误！ID不存在！');window.history.back(-1);</script>");
+                    return;
+                }
                 xn["TempletPath"].InnerText = context.Request.Form["TempletPath"];
                 xn["classid"].InnerText = context.Request.Form["classid"];
                 xn["StarNodes"].InnerText = context.Request.Form["StarNodes"];
@@ -321,8 +351,8 @@ namespace Gblog2.gblog
                 {
 
                     strdiyin.Append(@"<plugin><pluginName>自定义分类调用" + diyinxnn.SelectSingleNode("diyinid").InnerText +
-                                @"</pluginName><pluginPath>" + diyinxnn.SelectSingleNode("WritePath").InnerText + @"</pluginPath><pluginLabel>" +
-                                diyinxnn.SelectSingleNode("pluginLabel").InnerText +
+                                @"</pluginName><pluginPath>" + System.Security.SecurityElement.Escape(diyinxnn.SelectSingleNode("WritePath").InnerText) + @"</pluginPath><pluginLabel>" +
+                                System.Security.SecurityElement.Escape(diyinxnn.SelectSingleNode("pluginLabel").InnerText) +
                                 @"</pluginLabel><pluginVer>N/A</pluginVer></plugin>");
                 }
                 
@@ -357,6 +387,11 @@ namespace Gblog2.gblog
                 xmldoc.Load(context.Server.MapPath("plugin/diyin.xml"));
                 XmlNodeList xmlnode = xmldoc.SelectNodes("diyins/diyin[diyinid='" + context.Request.QueryString["diyinid"] + "']");
                 XmlNode xn = xmlnode.Item(0);
+                if (xn == null)
+                {
+                    context.Response.Write("<script>alert('错误！ID不存在！');window.history.back(-1);</script>");
+                    return;
+                }
                 xn.ParentNode.RemoveChild(xn);
                 xmldoc.Save(context.Server.MapPath("plugin/diyin.xml"));
                 string templetEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
@@ -369,8 +404,8 @@ namespace Gblog2.gblog
                 {
 
                     strdiyin.Append(@"<plugin><pluginName>自定义分类调用" + diyinxnn.SelectSingleNode("diyinid").InnerText +
-                                @"</pluginName><pluginPath>" + diyinxnn.SelectSingleNode("WritePath").InnerText + @"</pluginPath><pluginLabel>" +
-                                diyinxnn.SelectSingleNode("pluginLabel").InnerText +
+                                @"</pluginName><pluginPath>" + System.Security.SecurityElement.Escape(diyinxnn.SelectSingleNode("WritePath").InnerText) + @"</pluginPath><pluginLabel>" +
+                                System.Security.SecurityElement.Escape(diyinxnn.SelectSingleNode("pluginLabel").InnerText) +
                                 @"</pluginLabel><pluginVer>N/A</pluginVer></plugin>");
                 }
 

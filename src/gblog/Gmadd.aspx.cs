@@ -25,7 +25,7 @@ namespace Gblog2.gblog
         protected void Page_Load(object sender, EventArgs e)
         {
             string siteuser = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != siteuser)
+            if (!object.Equals(Session["Username"], siteuser))
             {
                 Response.Redirect("Glogin.aspx");
                 return;

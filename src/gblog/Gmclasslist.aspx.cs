@@ -16,7 +16,7 @@ namespace Gblog2.gblog
         protected void Page_Load(object sender, EventArgs e)
         {
             object GxmlUser = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != GxmlUser)
+            if (!object.Equals(Session["Username"], GxmlUser))
             {
                 Response.Redirect("Glogin.aspx");
             }
@@ -34,7 +34,7 @@ namespace Gblog2.gblog
 
                 foreach (XmlNode node in nodeList)
                 {
-                    sb_post.Append("<form action='Gconfigin.ashx?a=editclass&classoid=" + node.SelectSingleNode("classid").InnerText + "' method='post' name='form" + node.SelectSingleNode("classid").InnerText + "' class='form standard' ><div class='input-append input-prepend'><input name='classname' type='text' value='" + node.SelectSingleNode("classname").InnerText + "' id='TextGxmlPages' class='small text' /> <input type='submit' name='Submit' value='修改' class='btn btn-info' /> <input type='button' value='删除' onclick=\"{if(confirm('确定要删除分类及所属文章吗?')){window.location='Gconfigin.ashx?a=delclass&classoid=" + node.SelectSingleNode("classid").InnerText + "';return true;}return false;}\" class='btn btn-info' /></div></form>");
+                    sb_post.Append("<form action='Gconfigin.ashx?a=editclass&classoid=" + node.SelectSingleNode("classid").InnerText + "' method='post' name='form" + node.SelectSingleNode("classid").InnerText + "' class='form standard' ><div class='input-append input-prepend'><input name='classname' type='text' value='" + HttpUtility.HtmlEncode(node.SelectSingleNode("classname").InnerText) + "' id='TextGxmlPages' class='small text' /> <input type='submit' name='Submit' value='修改' class='btn btn-info' /> <input type='button' value='删除' onclick=\"{if(confirm('确定要删除分类及所属文章吗?')){window.location='Gconfigin.ashx?a=delclass&classoid=" + node.SelectSingleNode("classid").InnerText + "';return true;}return false;}\" class='btn btn-info' /></div></form>");
 
 
                 }

@@ -131,11 +131,15 @@ namespace Gblog2.gblog
                         catch (Exception err)
                         {
                             strtmp = err.Message;
+                            throw;
                         }
                         finally
                         {
                             //资源释放
-                            reader.Close();
+                            if (reader != null)
+                            {
+                                reader.Close();
+                            }
                             connection.Close();
                         }
 

@@ -15,7 +15,7 @@ namespace Gblog2.gblog
         {
             //获取配置参数
             object username = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != username)
+            if (!object.Equals(Session["Username"], username))
             {
                 Response.Redirect("Glogin.aspx");
                 return;

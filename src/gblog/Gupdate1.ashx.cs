@@ -14,7 +14,7 @@ namespace Gblog2.gblog
         public void ProcessRequest(HttpContext context)
         {
             object username = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
-            if (context.Session["Username"] != username)
+            if (!object.Equals(context.Session["Username"], username))
             {
                 context.Response.Redirect("Glogin.aspx");
             }
@@ -28,7 +28,6 @@ namespace Gblog2.gblog
                 string dbpath = System.Configuration.ConfigurationManager.AppSettings["GxmlDataPath"].ToString();
                 string connstr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(dbpath);
                 OleDbConnection dbconn = new OleDbConnection(connstr);
-                dbconn.Open();
                 //数据库操作字符串
                 string sql;
                 if (string.IsNullOrEmpty(context.Request.QueryString["classs"]))
@@ -47,6 +46,7 @@ namespace Gblog2.gblog
                 OleDbDataReader dr = null;
                 try
                 {
+                    dbconn.Open();
                     //告诉DataReader获取语句数据
                     dr = myCmd.ExecuteReader();
                     //判断数据集是否有行，即数据是否有存在
@@ -68,10 +68,16 @@ namespace Gblog2.gblog
                         context.Response.Write("更新完成 <a href=\"Default.aspx\">返回后台</a>");
                     }
                 }
+                catch (System.Threading.ThreadAbortException)
+                {
+                    //Redirect 结束请求时抛出，不是错误
+                    throw;
+                }
                 catch (Exception err)
                 {
 
                     string err1 = err.Message;
+                    context.Response.Write(err1);
                     return;
                 }
                 finally

@@ -11,7 +11,7 @@ namespace Gblog2.gblog
         protected void Page_Load(object sender, EventArgs e)
         {
             Object IsSession = ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != IsSession)
+            if (!object.Equals(Session["Username"], IsSession))
             {
                 Response.Redirect("Glogin.aspx");
                 return;

@@ -15,7 +15,7 @@ namespace Gblog2.gblog
         {
             //获取配置参数
             object username = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
-            if (Session["Username"] != username)
+            if (!object.Equals(Session["Username"], username))
             {
                 Response.Redirect("Glogin.aspx");
                 return;
@@ -35,7 +35,7 @@ namespace Gblog2.gblog
             }
             else
             {
-                wid = System.Convert.ToInt32(Request.QueryString["wid"]);
+                int.TryParse(Request.QueryString["wid"], out wid);
                 sql = "SELECT top " + Gwtop + " * FROM book where id<" + wid + " order by id desc";
             }
             OleDbConnection MyCon = new OleDbConnection(ConStr);
@@ -52,11 +52,11 @@ namespace Gblog2.gblog
                     aa++;
                     if (MyDr["gsh"].ToString() != "1")
                     {
-                        dwstr.Append("<div class=\"comment\"><div class=\"comment_gravatar left\"><img alt=\"" + MyDr["gname"].ToString() + "\" src=\"" + MyDr["ghead"].ToString() + "\" height=\"32\" width=\"32\" /></div><div class=\"comment_author left\"><a href=\"#\">" + MyDr["gname"].ToString() + " [" + MyDr["gip"].ToString() + "]</a><div class=\"comment_date\"><a href=\"#\">" + MyDr["gtime"].ToString() + "</a></div></div><div class=\"clearer\">&nbsp;</div><div class=\"comment_body\"><p>" + MyDr["gcontent"].ToString() + "</p><p class=\"comment_hf\" style=\"color:#FF0000;\">" + MyDr["gccontent"].ToString() + "</p><p class=\"comment_hf\"><a href=\"gbookadmin.ashx?action=cc&id=" + MyDr["ID"] + "\">回复留言</a> | <a href=\"gbookadmin.ashx?action=yes&id=" + MyDr["ID"] + "\">审核留言</a> | <a href=\"gbookadmin.ashx?action=del&id=" + MyDr["ID"] + "\">删除留言</a></p></div></div>");
+                        dwstr.Append("<div class=\"comment\"><div class=\"comment_gravatar left\"><img alt=\"" + HttpUtility.HtmlEncode(MyDr["gname"].ToString()) + "\" src=\"" + HttpUtility.HtmlEncode(MyDr["ghead"].ToString()) + "\" height=\"32\" width=\"32\" /></div><div class=\"comment_author left\"><a href=\"#\">" + HttpUtility.HtmlEncode(MyDr["gname"].ToString()) + " [" + HttpUtility.HtmlEncode(MyDr["gip"].ToString()) + "]</a><div class=\"comment_date\"><a href=\"#\">" + MyDr["gtime"].ToString() + "</a></div></div><div class=\"clearer\">&nbsp;</div><div class=\"comment_body\"><p>" + HttpUtility.HtmlEncode(MyDr["gcontent"].ToString()) + "</p><p class=\"comment_hf\" style=\"color:#FF0000;\">" + MyDr["gccontent"].ToString() + "</p><p class=\"comment_hf\"><a href=\"gbookadmin.ashx?action=cc&id=" + MyDr["ID"] + "\">回复留言</a> | <a href=\"gbookadmin.ashx?action=yes&id=" + MyDr["ID"] + "\">审核留言</a> | <a href=\"gbookadmin.ashx?action=del&id=" + MyDr["ID"] + "\">删除留言</a></p></div></div>");
                     }
                     else
                     {
-                        dwstr.Append("<div class=\"comment\"><div class=\"comment_gravatar left\"><img alt=\"" + MyDr["gname"].ToString() + "\" src=\"" + MyDr["ghead"].ToString() + "\" height=\"32\" width=\"32\" /></div><div class=\"comment_author left\"><a href=\"#\">" + MyDr["gname"].ToString() + " [" + MyDr["gip"].ToString() + "]</a><div class=\"comment_date\"><a href=\"#\">" + MyDr["gtime"].ToString() + "</a></div></div><div class=\"clearer\">&nbsp;</div><div class=\"comment_body\"><p>" + MyDr["gcontent"].ToString() + "</p><p class=\"comment_hf\" style=\"color:#FF0000;\">" + MyDr["gccontent"].ToString() + "</p><p class=\"comment_hf\"><a href=\"gbookadmin.ashx?action=cc&id=" + MyDr["ID"] + "\">回复留言</a> | <a href=\"gbookadmin.ashx?action=no&id=" + MyDr["ID"] + "\">取消审核</a> | <a href=\"gbookadmin.ashx?action=del&id=" + MyDr["ID"] + "\">删除留言</a></p></div></div>");
+                        dwstr.Append("<div class=\"comment\"><div class=\"comment_gravatar left\"><img alt=\"" + HttpUtility.HtmlEncode(MyDr["gname"].ToString()) + "\" src=\"" + HttpUtility.HtmlEncode(MyDr["ghead"].ToString()) + "\" height=\"32\" width=\"32\" /></div><div class=\"comment_author left\"><a href=\"#\">" + HttpUtility.HtmlEncode(MyDr["gname"].ToString()) + " [" + HttpUtility.HtmlEncode(MyDr["gip"].ToString()) + "]</a><div class=\"comment_date\"><a href=\"#\">" + MyDr["gtime"].ToString() + "</a></div></div><div class=\"clearer\">&nbsp;</div><div class=\"comment_body\"><p>" + HttpUtility.HtmlEncode(MyDr["gcontent"].ToString()) + "</p><p class=\"comment_hf\" style=\"color:#FF0000;\">" + MyDr["gccontent"].ToString() + "</p><p class=\"comment_hf\"><a href=\"gbookadmin.ashx?action=cc&id=" + MyDr["ID"] + "\">回复留言</a> | <a href=\"gbookadmin.ashx?action=no&id=" + MyDr["ID"] + "\">取消审核</a> | <a href=\"gbookadmin.ashx?action=del&id=" + MyDr["ID"] + "\">删除留言</a></p></div></div>");
                     }
                     if (aa == Gwtop)
                     {
@@ -78,6 +78,7 @@ namespace Gblog2.gblog
             catch (Exception error)
             {
                 string error1 = error.Message;
+                Label1.Text = HttpUtility.HtmlEncode(error1);
             }
             finally
             {

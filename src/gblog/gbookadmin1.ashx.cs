@@ -13,7 +13,7 @@ namespace Gblog2.gblog
         public void ProcessRequest(HttpContext context)
         {
             Object IsSession = ConfigurationManager.AppSettings["GxmlUser"];
-            if (context.Session["Username"] != IsSession)
+            if (!object.Equals(context.Session["Username"], IsSession))
             {
                 context.Response.Redirect("Glogin.aspx");
                 return;
@@ -26,8 +26,8 @@ namespace Gblog2.gblog
 
             string referer = Convert.ToString(context.Request.ServerVariables["HTTP_REFERER"]);
             string serverUrl = Convert.ToString(context.Request.ServerVariables["SERVER_NAME"]);
-            int length = serverUrl.Length;
-            if (referer.Substring(7, length) != serverUrl)
+            Uri refererUri;
+            if (!Uri.TryCreate(referer, UriKind.Absolute, out refererUri) || !string.Equals(refererUri.Host, serverUrl, StringComparison.OrdinalIgnoreCase))
             {
                 context.Response.Write("<li><p>无效信息，来源无法判定!</p></li>");
             }
@@ -36,21 +36,27 @@ namespace Gblog2.gblog
                 string gbpath = ConfigurationManager.AppSettings["GxmlDataPath"];
                 if (context.Request.QueryString["action"] == "cc")
                 {
-                    context.Response.Write("<form name=Form1 action=?action=ccsave&id=" + context.Request.QueryString["id"] + " method=post><div class=\"textdiv\"><TEXTAREA id=\"TextArea1\" class=\"comments_text texta\" name=\"gccontent\" onfocus=\"if(this.value=='输入回复内容...'){this.value='';}\" onblur=\"if(this.value==''){this.value='输入回复内容...';}\">输入回复内容...</TEXTAREA></div><br /><input type=\"submit\" name=\"Submit2\" value=\"提交\"> <br /><br /></form>");
+                    context.Response.Write("<form name=Form1 action=?action=ccsave&id=" + HttpUtility.UrlEncode(context.Request.QueryString["id"]) + " method=post><div class=\"textdiv\"><TEXTAREA id=\"TextArea1\" class=\"comments_text texta\" name=\"gccontent\" onfocus=\"if(this.value=='输入回复内容...'){this.value='';}\" onblur=\"if(this.value==''){this.value='输入回复内容...';}\">输入回复内容...</TEXTAREA></div><br /><input type=\"submit\" name=\"Submit2\" value=\"提交\"> <br /><br /></form>");
                 }
                 if (context.Request.QueryString["action"] == "ccsave")
                 {
                     string strKey;
                     strKey = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                     var cn = new OleDbConnection(strKey);
-                    cn.Open();
-                    string gsql;
+                    try
+                    {
+                        cn.Open();
+                        string gsql;
 
-                    gsql = "update book set gccontent=? where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
-                    var cm = new OleDbCommand(gsql, cn);
-                    cm.Parameters.AddWithValue("@gccontent", Convert.ToString(context.Request.Form["gccontent"]) ?? "");
-                    cm.ExecuteNonQuery();
-                    cn.Close();
+                        gsql = "update book set gccontent=? where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
+                        var cm = new OleDbCommand(gsql, cn);
+                        cm.Parameters.AddWithValue("@gccontent", Convert.ToString(context.Request.Form["gccontent"]) ?? "");
+                        cm.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        cn.Close();
+                    }
                     context.Response.Write("<script>alert('回复成功!');window.location.href ='gbookadmin.aspx';</script>");
                 }
                 if (context.Request.QueryString["action"] == "yes")
@@ -58,13 +64,19 @@ namespace Gblog2.gblog
                     string strKey;
                     strKey = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                     var cn = new OleDbConnection(strKey);
-                    cn.Open();
-                    string gsql;
+                    try
+                    {
+                        cn.Open();
+                        string gsql;
 
-                    gsql = "update book set gsh=1 where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
-                    var cm = new OleDbCommand(gsql, cn);
-                    cm.ExecuteNonQuery();
-                    cn.Close();
+                        gsql = "update book set gsh=1 where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
+                        var cm = new OleDbCommand(gsql, cn);
+                        cm.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        cn.Close();
+                    }
                     context.Response.Write("<script>alert('审核通过!');window.location.href ='gbookadmin.aspx';</script>");
                 }
                 if (context.Request.QueryString["action"] == "no")
@@ -72,13 +84,19 @@ namespace Gblog2.gblog
                     string strKey;
                     strKey = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                     var cn = new OleDbConnection(strKey);
-                    cn.Open();
-                    string gsql;
+                    try
+                    {
+                        cn.Open();
+                        string gsql;
 
-                    gsql = "update book set gsh=0 where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
-                    var cm = new OleDbCommand(gsql, cn);
-                    cm.ExecuteNonQuery();
-                    cn.Close();
+                        gsql = "update book set gsh=0 where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
+                        var cm = new OleDbCommand(gsql, cn);
+                        cm.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        cn.Close();
+                    }
                     context.Response.Write("<script>alert('已取消审核!');window.location.href ='gbookadmin.aspx';</script>");
                 }
                 if (context.Request.QueryString["action"] == "del")
@@ -86,13 +104,19 @@ namespace Gblog2.gblog
                     string strKey;
                     strKey = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(gbpath);
                     var cn = new OleDbConnection(strKey);
-                    cn.Open();
-                    string gsql;
+                    try
+                    {
+                        cn.Open();
+                        string gsql;
 
-                    gsql = "delete from book where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
-                    var cm = new OleDbCommand(gsql, cn);
-                    cm.ExecuteNonQuery();
-                    cn.Close();
+                        gsql = "delete from book where ID=" + Convert.ToInt32(context.Request.QueryString["id"]);
+                        var cm = new OleDbCommand(gsql, cn);
+                        cm.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        cn.Close();
+                    }
                     context.Response.Write("<script>alert('删除成功!');window.location.href ='gbookadmin.aspx';</script>");
                 }
                 

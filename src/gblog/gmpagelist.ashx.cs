@@ -19,7 +19,7 @@ namespace Gblog2.gblog
         {
             //GxmlUser
             object User = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
-            if (context.Session["Username"] != User)
+            if (!object.Equals(context.Session["Username"], User))
             {
                 context.Response.Redirect("Glogin.aspx");
             }
@@ -346,6 +346,8 @@ namespace Gblog2.gblog
                     catch (Exception ex)
                     {
                         String post_Error = ex.Message;
+                        context.Response.Write(post_Error);
+                        return;
                     }
                     finally
                     {
