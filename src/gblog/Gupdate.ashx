@@ -1,1 +1,1 @@
-<%@ WebHandler Language="C#" Class="Gblog2.gblog.Gupdate1" %>
+<%@ WebHandler Language="C#" Class="Gblog2.gblog.Gupdate" %>

@@ -8,7 +8,7 @@ namespace Gblog2.gblog
     /// Implements IReadOnlySessionState so the handler can read Session for the login check without
     /// write access.
     /// </summary>
-    public class Gupdate1 : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
+    public class Gupdate : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
 
         public void ProcessRequest(HttpContext context)
