@@ -82,7 +82,6 @@ namespace Gblog2
                 OleDbCommand command = new OleDbCommand(mstr, connection);
 
 
-                string strtmp;
                 OleDbDataReader reader = null;
 
 
@@ -143,8 +142,7 @@ namespace Gblog2
                 }
                 catch (Exception err)
                 {
-                    strtmp = err.Message;
-                    context.Response.Write(strtmp);
+                    context.Response.Write(err.Message);
                 }
                 finally
                 {

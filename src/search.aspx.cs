@@ -66,7 +66,6 @@ namespace Gblog2
                     com.Parameters.AddWithValue("@title", "%" + key + "%");
                     com.Parameters.AddWithValue("@description", "%" + key + "%");
                     OleDbDataReader dr = null;
-                    string val = "";
                     try
                     {
                         //打开数据库，执行查询语句，并返回数据
@@ -98,8 +97,7 @@ namespace Gblog2
 
                     catch (Exception error)
                     {
-                        val = error.Message;
-                        Label1.Text = HttpUtility.HtmlEncode(val);
+                        Label1.Text = HttpUtility.HtmlEncode(error.Message);
                     }
                     finally
                     {
@@ -134,7 +132,6 @@ namespace Gblog2
                     OleDbCommand com = new OleDbCommand(k, con); //创建command对象
                     com.Parameters.AddWithValue("@tags", "%" + gtags + "%");
                     OleDbDataReader dr = null;
-                    string val = "";
                     try
                     {
                         //打开数据库，执行查询语句，并返回数据
@@ -166,8 +163,7 @@ namespace Gblog2
 
                     catch (Exception error)
                     {
-                        val = error.Message;
-                        Label1.Text = HttpUtility.HtmlEncode(val);
+                        Label1.Text = HttpUtility.HtmlEncode(error.Message);
                     }
                     finally
                     {
@@ -202,7 +198,6 @@ namespace Gblog2
                     OleDbCommand com = new OleDbCommand(k, con); //创建command对象
                     com.Parameters.AddWithValue("@pubDate", "%" + datetime + "%");
                     OleDbDataReader dr = null;
-                    string val = "";
                     try
                     {
                         //打开数据库，执行查询语句，并返回数据
@@ -235,8 +230,7 @@ namespace Gblog2
 
                     catch (Exception error)
                     {
-                        val = error.Message;
-                        Label1.Text = HttpUtility.HtmlEncode(val);
+                        Label1.Text = HttpUtility.HtmlEncode(error.Message);
                     }
                     finally
                     {

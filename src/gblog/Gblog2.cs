@@ -163,7 +163,6 @@ namespace Gblog2.gblog
         }
         protected void Button1_Click(object sender, EventArgs e)
         {
-            string GxmlDataPath = ConfigurationManager.AppSettings["GxmlDataPath"].ToString();
             if (string.IsNullOrEmpty(TempletPath.Text))
             {
                 Response.Write("<script>alert('自定义模板路径不能为空!');window.history.back(-1);</script>");
@@ -248,7 +247,6 @@ namespace Gblog2.gblog
             doc.Save(Server.MapPath("plugin/diyin.xml"));
             #region 保存菜单文件
             string MetSite_TempletEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
-            string MetSite_HtmlType = ConfigurationManager.AppSettings["GxmlWriteTypes"].ToString();
             System.Text.StringBuilder builder = new System.Text.StringBuilder("");
             doc.Load(Server.MapPath("plugin/diyin.xml"));
             System.Xml.XmlNode root = doc.SelectSingleNode("diyins");
@@ -424,13 +422,12 @@ namespace Gblog2.gblog
                             str = "<a href='?page=" + (a - 1) + "&classid=" + (classid) + "'>上一页</a> <a href='?page=" + (a + 1) + "&classid=" + (classid) + "'>下一页</a>";
 
                         }
-                        Label1.Text = builder.ToString() + "</ul>"; ;
+                        Label1.Text = builder.ToString() + "</ul>";
                         Label2.Text = str;
                     }
                     catch (Exception ex)
                     {
-                        string dealErr = ex.Message;
-                        Label1.Text = HttpUtility.HtmlEncode(dealErr);
+                        Label1.Text = HttpUtility.HtmlEncode(ex.Message);
                     }
                     finally
                     {
@@ -579,7 +576,6 @@ namespace Gblog2.gblog
             #endregion
             #region 生成分类文件(HTML,XML)
 
-            string GxmlDataPath2 = ConfigurationManager.AppSettings["GxmlDataPath"].ToString();
 
             string MetSite_TempletEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
             string webPath = ConfigurationManager.AppSettings["GxmlWritePath"].ToString() + "/";

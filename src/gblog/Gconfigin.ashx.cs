@@ -10,7 +10,7 @@ using System.Web;
 
 namespace Gblog2.gblog
 {
-    public class Gconfigin : IHttpHandler, System.Web.SessionState.IReadOnlySessionState, System.Web.SessionState.IRequiresSessionState
+    public class Gconfigin : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
 
         public void ProcessRequest(HttpContext context)
@@ -78,7 +78,6 @@ namespace Gblog2.gblog
                 //
                 xmldoc.Load(context.Server.MapPath("plugin/class.xml"));
                 XmlNode node = xmldoc.SelectSingleNode("classes");
-                XmlNodeList nodelist = node.ChildNodes;
                 foreach (XmlNode xnn in node)
                 {                    
                         strnav.Append("<li><a href=\"" + writePath + xnn.SelectSingleNode("classid").InnerText +
@@ -161,7 +160,6 @@ namespace Gblog2.gblog
                 //
                 xmldoc.Load(context.Server.MapPath("plugin/class.xml"));
                 XmlNode node = xmldoc.SelectSingleNode("classes");
-                XmlNodeList nodelist = node.ChildNodes;
                 foreach (XmlNode xnn in node)
                 {                    
                         strnav.Append("<li><a href=\"" + navPath + xnn.SelectSingleNode("classid").InnerText +
@@ -299,8 +297,7 @@ namespace Gblog2.gblog
                 }
                 catch ( Exception e)
                 {
-                    string err = e.Message;
-                    context.Response.Write(err);
+                    context.Response.Write(e.Message);
                     return;
                 }
                 finally
@@ -342,11 +339,9 @@ namespace Gblog2.gblog
 
                 
                 string templetEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
-                string writeTypes = ConfigurationManager.AppSettings["GxmlWriteTypes"].ToString(); //HTML的扩展名
                 var strdiyin = new StringBuilder("");
                 xmldoc.Load(context.Server.MapPath("plugin/diyin.xml"));
                 XmlNode diyinnode = xmldoc.SelectSingleNode("diyins");
-                XmlNodeList diyinnodelist = diyinnode.ChildNodes;
                 foreach (XmlNode diyinxnn in diyinnode)
                 {
 
@@ -395,11 +390,9 @@ namespace Gblog2.gblog
                 xn.ParentNode.RemoveChild(xn);
                 xmldoc.Save(context.Server.MapPath("plugin/diyin.xml"));
                 string templetEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
-                string writeTypes = ConfigurationManager.AppSettings["GxmlWriteTypes"].ToString(); //HTML的扩展名
                 var strdiyin = new StringBuilder("");
                 xmldoc.Load(context.Server.MapPath("plugin/diyin.xml"));
                 XmlNode diyinnode = xmldoc.SelectSingleNode("diyins");
-                XmlNodeList diyinnodelist = diyinnode.ChildNodes;
                 foreach (XmlNode diyinxnn in diyinnode)
                 {
 

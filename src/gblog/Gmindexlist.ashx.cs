@@ -13,7 +13,7 @@ namespace Gblog2.gblog
     /// <summary>
     /// Gmindexlist 的摘要说明
     /// </summary>
-    public class Gmindexlist : IHttpHandler, IReadOnlySessionState, IRequiresSessionState
+    public class Gmindexlist : IHttpHandler, IReadOnlySessionState
     {
 
         public void ProcessRequest(HttpContext context)
@@ -33,8 +33,6 @@ namespace Gblog2.gblog
             try
             {
                 string templetEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();//模板编码
-                string indexTempletPath = ConfigurationManager.AppSettings["GxmlTempletPath"].ToString();//首页模板页面位置
-                string dataPath = ConfigurationManager.AppSettings["GxmlDataPath"].ToString() + "/XmlData";//数据源位置
                 string indexWritePath = ConfigurationManager.AppSettings["GxmlWritePath"].ToString();//首页静态页写入路径
                 string indexWriteName = ConfigurationManager.AppSettings["GxmlWriteName"].ToString();//首页静态页写入路径
                 string indexWriteTeypes = ConfigurationManager.AppSettings["GxmlWriteTypes"].ToString();//首页静态页写入类型
@@ -89,7 +87,6 @@ namespace Gblog2.gblog
                         OleDbConnection connection = new OleDbConnection(connectionString);
                         OleDbCommand command = new OleDbCommand(commandText, connection);
 
-                        string strtmp;
                         OleDbDataReader reader = null;
 
 
@@ -127,11 +124,6 @@ namespace Gblog2.gblog
                                 stb.Length = 0;
                             }
 
-                        }
-                        catch (Exception err)
-                        {
-                            strtmp = err.Message;
-                            throw;
                         }
                         finally
                         {

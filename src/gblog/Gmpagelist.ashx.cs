@@ -33,7 +33,7 @@ namespace Gblog2.gblog
                     try
                     {
                         //1.分类ID标识号
-                        int pd = Convert.ToInt32(context.Request.QueryString["classs"]);
+                        Convert.ToInt32(context.Request.QueryString["classs"]);
                         // Convert.ToInt32 returns 0 for a missing parameter instead of throwing,
                         // so this check is what rejects it. An empty value throws FormatException
                         // and ends up in the catch with the "not a number" message.
@@ -146,7 +146,7 @@ namespace Gblog2.gblog
                     try
                     {
                         //1.页面ID标识号
-                        int pd = Convert.ToInt32(context.Request.QueryString["page"]);
+                        Convert.ToInt32(context.Request.QueryString["page"]);
                         // As above, a missing page parses to 0 and has to be rejected here. An
                         // empty value throws and is reported as "not a number".
                         if (string.IsNullOrEmpty(context.Request.QueryString["page"]))
@@ -345,8 +345,7 @@ namespace Gblog2.gblog
                     }
                     catch (Exception ex)
                     {
-                        String post_Error = ex.Message;
-                        context.Response.Write(post_Error);
+                        context.Response.Write(ex.Message);
                         return;
                     }
                     finally

@@ -76,8 +76,7 @@ namespace Gblog2.gblog
                 catch (Exception err)
                 {
 
-                    string err1 = err.Message;
-                    context.Response.Write(err1);
+                    context.Response.Write(err.Message);
                     return;
                 }
                 finally

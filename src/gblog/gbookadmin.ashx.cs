@@ -7,7 +7,7 @@ using System.Web;
 
 namespace Gblog2.gblog
 {
-    public class gbookadmin1 : IHttpHandler, System.Web.SessionState.IReadOnlySessionState, System.Web.SessionState.IRequiresSessionState
+    public class gbookadmin1 : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
 
         public void ProcessRequest(HttpContext context)

@@ -21,8 +21,6 @@ namespace Gblog2.gblog
                 return;
             }
             string GxmlDataPath = ConfigurationManager.AppSettings["GxmlDataPath"];
-            string GgravatarUrl = ConfigurationManager.AppSettings["GgravatarUrl"];
-            string GnoPicUrl = ConfigurationManager.AppSettings["GnoPicUrl"];
             int Gwtop = System.Convert.ToInt32(ConfigurationManager.AppSettings["Gwtop"]);
             StringBuilder dwstr = new StringBuilder("");
             int wid;
@@ -77,8 +75,7 @@ namespace Gblog2.gblog
             }
             catch (Exception error)
             {
-                string error1 = error.Message;
-                Label1.Text = HttpUtility.HtmlEncode(error1);
+                Label1.Text = HttpUtility.HtmlEncode(error.Message);
             }
             finally
             {
