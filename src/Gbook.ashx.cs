@@ -265,7 +265,7 @@ namespace Gblog2
                             gip = context.Request.ServerVariables["REMOTE_ADDR"].ToString();
                         }
                         //时间
-                        string gtime = DateTime.Now.ToLongDateString().ToString();
+                        string gtime = DateTime.Now.ToLongDateString();
 
                         //连接数据库
 

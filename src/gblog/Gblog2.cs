@@ -168,7 +168,7 @@ namespace Gblog2.gblog
                 Response.Write("<script>alert('自定义模板路径不能为空!');window.history.back(-1);</script>");
                 return;
             }
-            if (System.IO.File.Exists(Server.MapPath(TempletPath.Text)) != true)
+            if (!System.IO.File.Exists(Server.MapPath(TempletPath.Text)))
             {
                 Response.Write("<script>alert('自定义模板不存在!');window.history.back(-1);</script>");
                 return;
@@ -284,7 +284,7 @@ namespace Gblog2.gblog
             }
             else
             {
-                count = Convert.ToString(1);
+                count = "1";
             }
             return count;
         }
@@ -319,7 +319,7 @@ namespace Gblog2.gblog
                 }
                 
                 string MetSite_TempletEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
-                Label.Text = System.IO.File.ReadAllText(Server.MapPath("plugin/classoption.html"), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding)).ToString().Replace("<select name=", "<select onchange='self.location.href=options[selectedIndex].value' name=").Replace("<option value=\"", "<option value=\"Gmlists.aspx?classid=");
+                Label.Text = System.IO.File.ReadAllText(Server.MapPath("plugin/classoption.html"), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding)).Replace("<select name=", "<select onchange='self.location.href=options[selectedIndex].value' name=").Replace("<option value=\"", "<option value=\"Gmlists.aspx?classid=");
 
                 if (string.IsNullOrEmpty(Request.QueryString["classid"]))
                 {
@@ -412,14 +412,14 @@ namespace Gblog2.gblog
                             else
                             {
 
-                                str = "<a href='?page=" + (MetSite_Page - 1) + "&classid=" + (classid) + "'>上一页</a> 下一页";
+                                str = "<a href='?page=" + (MetSite_Page - 1) + "&classid=" + classid + "'>上一页</a> 下一页";
                             }
 
                         }
                         else
                         {
                             int a = Convert.ToInt32(Request.QueryString["page"]);
-                            str = "<a href='?page=" + (a - 1) + "&classid=" + (classid) + "'>上一页</a> <a href='?page=" + (a + 1) + "&classid=" + (classid) + "'>下一页</a>";
+                            str = "<a href='?page=" + (a - 1) + "&classid=" + classid + "'>上一页</a> <a href='?page=" + (a + 1) + "&classid=" + classid + "'>下一页</a>";
 
                         }
                         Label1.Text = builder.ToString() + "</ul>";
@@ -467,8 +467,8 @@ namespace Gblog2.gblog
                 if (!IsPostBack)
                 {
                     string MetSite_TempletEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
-                    addtages.Value = System.IO.File.ReadAllText(Server.MapPath("plugin/tags1.html"), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding)).ToString();
-                    adddates.Value = System.IO.File.ReadAllText(Server.MapPath("plugin/dates1.html"), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding)).ToString();
+                    addtages.Value = System.IO.File.ReadAllText(Server.MapPath("plugin/tags1.html"), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding));
+                    adddates.Value = System.IO.File.ReadAllText(Server.MapPath("plugin/dates1.html"), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding));
                     return;
                 }
 
@@ -485,10 +485,10 @@ namespace Gblog2.gblog
             System.Text.StringBuilder Tbuilder = new System.Text.StringBuilder("");
             string SList = addtages.Value;
             string[] ValArray = SList.Split(new char[2] { ',', '，' });
-            foreach (string i in ValArray)
+            foreach (string tag in ValArray)
             {
-                builder.Append("<a href=\"javascript:void(0)\" onclick=\"checktag(this)\">" + i.ToString() + "</a>");
-                Tbuilder.Append("<a href=\"/search.aspx?tag=" + (Server.UrlEncode(i.ToString())) + "\" target='_blank'>" + i.ToString() + "</a> ");
+                builder.Append("<a href=\"javascript:void(0)\" onclick=\"checktag(this)\">" + tag + "</a>");
+                Tbuilder.Append("<a href=\"/search.aspx?tag=" + Server.UrlEncode(tag) + "\" target='_blank'>" + tag + "</a> ");
             }
             System.IO.File.WriteAllText(Server.MapPath("plugin/tags.html"), builder.ToString(), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding));
             System.IO.File.WriteAllText(Server.MapPath("plugin/tags2.html"), Tbuilder.ToString(), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding));
@@ -501,9 +501,9 @@ namespace Gblog2.gblog
             System.Text.StringBuilder builder = new System.Text.StringBuilder("");
             string SList = adddates.Value;
             string[] ValArray = SList.Split(new char[2] { ',', '，' });
-            foreach (string i in ValArray)
+            foreach (string date in ValArray)
             {
-                builder.Append("<a href=\"/search.aspx?date=" + (Server.UrlEncode(i.ToString())) + "\" target='_blank'>" + i.ToString() + "</a> ");
+                builder.Append("<a href=\"/search.aspx?date=" + Server.UrlEncode(date) + "\" target='_blank'>" + date + "</a> ");
             }
             System.IO.File.WriteAllText(Server.MapPath("plugin/dates2.html"), builder.ToString(), System.Text.Encoding.GetEncoding(MetSite_TempletEncoding));
             System.IO.File.WriteAllText(Server.MapPath("plugin/logs.html"), "{ url: \"/\", date: \"" + DateTime.Now.Date.ToShortDateString() + "\" }", System.Text.Encoding.GetEncoding(MetSite_TempletEncoding));
@@ -639,7 +639,7 @@ namespace Gblog2.gblog
             }
             else
             {
-                count = Convert.ToString(1);
+                count = "1";
             }
             return count;
         }

@@ -105,10 +105,10 @@ namespace Gblog2.gblog
                                 cou++;
                                 string att_keywords = reader["tags"].ToString();
                                 //获取标签
-                                string[] att_keywordlist = att_keywords.ToString().Split(',', '，');
+                                string[] att_keywordlist = att_keywords.Split(',', '，');
                                 foreach (string justkeyword in att_keywordlist)
                                 {
-                                    stb.Append("<a href=\"/search.aspx?tag=" + context.Server.UrlEncode(justkeyword.ToString()) + "\" target='_blank'>" + justkeyword.ToString() + "</a> ");
+                                    stb.Append("<a href=\"/search.aspx?tag=" + context.Server.UrlEncode(justkeyword) + "\" target='_blank'>" + justkeyword + "</a> ");
                                 }
                                 if (cou >= StarNodes && cou <= EndNodes)
                                 {

@@ -200,7 +200,7 @@ namespace Gblog2.gblog
                             string[] parsetag = str_tag_strb.Split(new char[] { ',', '，' });
                             foreach (var tag in parsetag)
                             {
-                                tag_strb.Append(@"<a href=""/search.aspx?tag=" + context.Server.UrlEncode(tag.ToString()) + @""" target='_blank'>" + tag.ToString() + "</a> ");
+                                tag_strb.Append(@"<a href=""/search.aspx?tag=" + context.Server.UrlEncode(tag) + @""" target='_blank'>" + tag + "</a> ");
                             }
                             //直接生成，只有最新的文章，如果修改的是较老的文章，只能添加到参数中来达到生成目的,调用指定的文章：单文章
                             if (database_dr["ID"].ToString() == context.Request.QueryString["Writeaid"])

@@ -57,7 +57,7 @@ namespace Gblog2.gblog
                 else
                 {
                     Label2.Text = "系统模板" + Request.QueryString["templet"];
-                    this.addTemplets.Value = System.IO.File.ReadAllText(templetFile, Encoding.GetEncoding(GxmlTempletEncoding)).ToString();
+                    this.addTemplets.Value = System.IO.File.ReadAllText(templetFile, Encoding.GetEncoding(GxmlTempletEncoding));
                 }
             }
         }
