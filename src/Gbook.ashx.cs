@@ -19,9 +19,9 @@ namespace Gblog2
         {
             context.Response.ContentType = "text/html";
             //默认值
-            string gchari = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
-            context.Response.ContentEncoding = System.Text.Encoding.GetEncoding(gchari);
-            context.Response.Charset = gchari;
+            string templetEncoding = ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
+            context.Response.ContentEncoding = System.Text.Encoding.GetEncoding(templetEncoding);
+            context.Response.Charset = templetEncoding;
             //数据位置
             string datapath = ConfigurationManager.AppSettings["GxmlDataPath"];
             //gravatar
@@ -31,7 +31,7 @@ namespace Gblog2
             //分页
             int Gwtop = System.Convert.ToInt32(ConfigurationManager.AppSettings["Gwtop"]);
             //模板地址
-            string templgstpath = ConfigurationManager.AppSettings["GxmlTempletPath"].ToString();
+            string templetPath = ConfigurationManager.AppSettings["GxmlTempletPath"].ToString();
 
             //查询出留言
             if (context.Request.Form["action"] == "list")
@@ -40,11 +40,11 @@ namespace Gblog2
                 string divstring, mstr;
                 if (string.IsNullOrEmpty(context.Request.Form["t1"]))
                 {
-                    divstring = File.ReadAllText(HttpContext.Current.Server.MapPath(templgstpath + "/gbooklist.html"), Encoding.GetEncoding(gchari));
+                    divstring = File.ReadAllText(HttpContext.Current.Server.MapPath(templetPath + "/gbooklist.html"), Encoding.GetEncoding(templetEncoding));
                 }
                 else
                 {
-                    divstring = File.ReadAllText(HttpContext.Current.Server.MapPath(templgstpath + "/gbooklist1.html"), Encoding.GetEncoding(gchari));
+                    divstring = File.ReadAllText(HttpContext.Current.Server.MapPath(templetPath + "/gbooklist1.html"), Encoding.GetEncoding(templetEncoding));
                 }
 
                 StringBuilder sb = new StringBuilder("");
@@ -162,10 +162,10 @@ namespace Gblog2
                 string sid;
 
                 //权限来自站内，判断域名不重复就可以了。
-                string curl = Convert.ToString(context.Request.ServerVariables["HTTP_REFERER"]);
-                string zurl = Convert.ToString(context.Request.ServerVariables["SERVER_NAME"]);
-                Uri curi;
-                if (!Uri.TryCreate(curl, UriKind.Absolute, out curi) || !string.Equals(curi.Host, zurl, StringComparison.OrdinalIgnoreCase))
+                string referer = Convert.ToString(context.Request.ServerVariables["HTTP_REFERER"]);
+                string serverUrl = Convert.ToString(context.Request.ServerVariables["SERVER_NAME"]);
+                Uri refererUri;
+                if (!Uri.TryCreate(referer, UriKind.Absolute, out refererUri) || !string.Equals(refererUri.Host, serverUrl, StringComparison.OrdinalIgnoreCase))
                 {
                     context.Response.Write("<li><p>无效信息，来源无法判定!</p></li>");
                 }

@@ -40,7 +40,7 @@ namespace Gblog2
 
                 //定义变量
                 int id;
-                string k;
+                string sql;
                 StringBuilder sb_post = new StringBuilder("");
                 //定义连接字符串
                 String strCnn = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + HttpContext.Current.Server.MapPath(GxmlDataPath);
@@ -54,15 +54,15 @@ namespace Gblog2
                     if (string.IsNullOrEmpty(Request.QueryString["wid"]))
                     {
                         id = 0;
-                        k = "SELECT top " + GxmlPages + " * FROM gblogdata where title like ? or description like ? order by id desc";
+                        sql = "SELECT top " + GxmlPages + " * FROM gblogdata where title like ? or description like ? order by id desc";
                     }
                     else
                     {
                         int.TryParse(Request.QueryString["wid"], out id);
-                        k = "SELECT top " + GxmlPages + " * FROM gblogdata where title like ? and id<" + id + " or description like ? and id<" + id + " order by id desc";
+                        sql = "SELECT top " + GxmlPages + " * FROM gblogdata where title like ? and id<" + id + " or description like ? and id<" + id + " order by id desc";
                     }
                     OleDbConnection con = new OleDbConnection(strCnn); //创建Connection对象
-                    OleDbCommand com = new OleDbCommand(k, con); //创建command对象
+                    OleDbCommand com = new OleDbCommand(sql, con); //创建command对象
                     com.Parameters.AddWithValue("@title", "%" + key + "%");
                     com.Parameters.AddWithValue("@description", "%" + key + "%");
                     OleDbDataReader dr = null;
@@ -121,15 +121,15 @@ namespace Gblog2
                     if (string.IsNullOrEmpty(Request.QueryString["wid"]))
                     {
                         id = 0;
-                        k = "SELECT top " + GxmlPages + " * FROM gblogdata where tags like ? order by id desc";
+                        sql = "SELECT top " + GxmlPages + " * FROM gblogdata where tags like ? order by id desc";
                     }
                     else
                     {
                         int.TryParse(Request.QueryString["wid"], out id);
-                        k = "SELECT top " + GxmlPages + " * FROM gblogdata where tags like ? and ID<" + id + " order by id desc";
+                        sql = "SELECT top " + GxmlPages + " * FROM gblogdata where tags like ? and ID<" + id + " order by id desc";
                     }
                     OleDbConnection con = new OleDbConnection(strCnn); //创建Connection对象
-                    OleDbCommand com = new OleDbCommand(k, con); //创建command对象
+                    OleDbCommand com = new OleDbCommand(sql, con); //创建command对象
                     com.Parameters.AddWithValue("@tags", "%" + gtags + "%");
                     OleDbDataReader dr = null;
                     try
@@ -187,15 +187,15 @@ namespace Gblog2
                     if (string.IsNullOrEmpty(Request.QueryString["wid"]))
                     {
                         id = 0;
-                        k = "SELECT top " + GxmlPages + " * FROM gblogdata where pubDate like ? order by id desc";
+                        sql = "SELECT top " + GxmlPages + " * FROM gblogdata where pubDate like ? order by id desc";
                     }
                     else
                     {
                         int.TryParse(Request.QueryString["wid"], out id);
-                        k = "SELECT top " + GxmlPages + " * FROM gblogdata where pubDate like ? and id<" + id + " order by id desc";
+                        sql = "SELECT top " + GxmlPages + " * FROM gblogdata where pubDate like ? and id<" + id + " order by id desc";
                     }
                     OleDbConnection con = new OleDbConnection(strCnn); //创建Connection对象
-                    OleDbCommand com = new OleDbCommand(k, con); //创建command对象
+                    OleDbCommand com = new OleDbCommand(sql, con); //创建command对象
                     com.Parameters.AddWithValue("@pubDate", "%" + datetime + "%");
                     OleDbDataReader dr = null;
                     try

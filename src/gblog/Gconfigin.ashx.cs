@@ -16,8 +16,8 @@ namespace Gblog2.gblog
         public void ProcessRequest(HttpContext context)
         {
             //-----------------
-            Object IsSession = ConfigurationManager.AppSettings["GxmlUser"];
-            if (!object.Equals(context.Session["Username"], IsSession))
+            Object username = ConfigurationManager.AppSettings["GxmlUser"];
+            if (!object.Equals(context.Session["Username"], username))
             {
                 context.Response.Redirect("Glogin.aspx");
                 return;

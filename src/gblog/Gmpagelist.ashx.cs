@@ -18,8 +18,8 @@ namespace Gblog2.gblog
         public void ProcessRequest(HttpContext context)
         {
             //GxmlUser
-            object User = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
-            if (!object.Equals(context.Session["Username"], User))
+            object username = System.Configuration.ConfigurationManager.AppSettings["GxmlUser"];
+            if (!object.Equals(context.Session["Username"], username))
             {
                 context.Response.Redirect("Glogin.aspx");
             }
@@ -57,7 +57,7 @@ namespace Gblog2.gblog
                     //3.SiteUrl
                     string SiteUrl = System.Configuration.ConfigurationManager.AppSettings["SiteUrl"].ToString();
                     //4.GxmlTempletEncoding 默认编码
-                    string Html_str = System.Configuration.ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
+                    string templetEncoding = System.Configuration.ConfigurationManager.AppSettings["GxmlTempletEncoding"].ToString();
                     //5.GxmlTempletPath模板目录
                     string templetpath = System.Configuration.ConfigurationManager.AppSettings["GxmlTempletPath"].ToString();
                     //6.GxmlDataPath文章数据库
@@ -71,9 +71,9 @@ namespace Gblog2.gblog
                     // Templates are decoded with the encoding named in GxmlTempletEncoding. An
                     // unknown name makes Encoding.GetEncoding throw, and the outer catch writes
                     // the message instead of building pages.
-                    StringBuilder index_strb = new StringBuilder(File.ReadAllText(context.Server.MapPath(templetpath + "/index.html"), Encoding.GetEncoding(Html_str)));
-                    StringBuilder list_strb = new StringBuilder(File.ReadAllText(context.Server.MapPath(templetpath + "/list.html"), Encoding.GetEncoding(Html_str)));
-                    StringBuilder view_strb = new StringBuilder(File.ReadAllText(context.Server.MapPath(templetpath + "/view.html"), Encoding.GetEncoding(Html_str)));
+                    StringBuilder index_strb = new StringBuilder(File.ReadAllText(context.Server.MapPath(templetpath + "/index.html"), Encoding.GetEncoding(templetEncoding)));
+                    StringBuilder list_strb = new StringBuilder(File.ReadAllText(context.Server.MapPath(templetpath + "/list.html"), Encoding.GetEncoding(templetEncoding)));
+                    StringBuilder view_strb = new StringBuilder(File.ReadAllText(context.Server.MapPath(templetpath + "/view.html"), Encoding.GetEncoding(templetEncoding)));
                     //替换标签
                     index_strb.Replace("$网站名称$", SiteTitle).Replace("$网站Url$", SiteUrl);
                     list_strb.Replace("$网站名称$", SiteTitle).Replace("$网站Url$", SiteUrl);
@@ -85,7 +85,7 @@ namespace Gblog2.gblog
                         //创建写入目录
                         System.IO.Directory.CreateDirectory(context.Server.MapPath(writepath));
                     }
-                    string Rptempl = File.ReadAllText(context.Server.MapPath(templetpath + "/lists.html"), Encoding.GetEncoding(Html_str));
+                    string Rptempl = File.ReadAllText(context.Server.MapPath(templetpath + "/lists.html"), Encoding.GetEncoding(templetEncoding));
 
                     /* 公共应用部分=========================================================*/
                     XmlDocument doc = new XmlDocument();
@@ -99,7 +99,7 @@ namespace Gblog2.gblog
                             // Plugin labels are filled into the article template only here. The
                             // index and list templates get them later, and only when the list
                             // template carries $程序版本$.
-                            view_strb.Replace(xNodes.SelectSingleNode("pluginLabel").InnerText, File.ReadAllText(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText), Encoding.GetEncoding(Html_str)));
+                            view_strb.Replace(xNodes.SelectSingleNode("pluginLabel").InnerText, File.ReadAllText(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText), Encoding.GetEncoding(templetEncoding)));
                         } //End
                     }
                     /* 公共应用部分=========================================================*/
@@ -125,8 +125,8 @@ namespace Gblog2.gblog
                     }
                     if (File.Exists(context.Server.MapPath("plugin/class/" + context.Request.QueryString["classs"] + "data.html")))
                     {
-                        list_strb.Replace("$分类数据$", File.ReadAllText(context.Server.MapPath("plugin/class/" + context.Request.QueryString["classs"] + "data.html"), Encoding.GetEncoding(Html_str)));
-                        view_strb.Replace("$分类数据$", File.ReadAllText(context.Server.MapPath("plugin/class/" + context.Request.QueryString["classs"] + "data.html"), Encoding.GetEncoding(Html_str)));
+                        list_strb.Replace("$分类数据$", File.ReadAllText(context.Server.MapPath("plugin/class/" + context.Request.QueryString["classs"] + "data.html"), Encoding.GetEncoding(templetEncoding)));
+                        view_strb.Replace("$分类数据$", File.ReadAllText(context.Server.MapPath("plugin/class/" + context.Request.QueryString["classs"] + "data.html"), Encoding.GetEncoding(templetEncoding)));
                     }
                     else
                     {
@@ -181,14 +181,14 @@ namespace Gblog2.gblog
                         database_sql = "SELECT  top " + pages + " * FROM gblogdata where classid=" + classid + " order by ID desc";
                     }
                     /* 读取SQL语句-评估时间复杂度-判断是修改，还是新生成，修改用下面这个 END*/
-                    System.Data.OleDb.OleDbCommand database_datareader = new System.Data.OleDb.OleDbCommand(database_sql, database_conn);
+                    System.Data.OleDb.OleDbCommand database_cmd = new System.Data.OleDb.OleDbCommand(database_sql, database_conn);
                     // This starts as null so the finally block can tell whether the reader was
                     // ever opened.
                     System.Data.OleDb.OleDbDataReader database_dr = null;
                     int j = 0;
                     try
                     {
-                        database_dr = database_datareader.ExecuteReader();
+                        database_dr = database_cmd.ExecuteReader();
                         while (database_dr.Read())
                         {
                             //增加标签索引模式
@@ -207,11 +207,11 @@ namespace Gblog2.gblog
                             {
                                 if (database_dr["imageurl"].ToString() == "")
                                 {
-                                    File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", "").Replace("$文章图片img$", "").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(Html_str));
+                                    File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", "").Replace("$文章图片img$", "").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(templetEncoding));
                                 }
                                 else
                                 {
-                                    File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", database_dr["imageurl"].ToString()).Replace("$文章图片img$", @"<img alt=""" + database_dr["title"].ToString() + @""" src=""" + database_dr["imageurl"].ToString() + @""" class=""vimg"" />").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(Html_str));
+                                    File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", database_dr["imageurl"].ToString()).Replace("$文章图片img$", @"<img alt=""" + database_dr["title"].ToString() + @""" src=""" + database_dr["imageurl"].ToString() + @""" class=""vimg"" />").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(templetEncoding));
                                 }
                                 aid_strb.Append(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes + "<br />");
                                 txt_pages = Convert.ToInt32(database_dr["classpages"]);
@@ -226,11 +226,11 @@ namespace Gblog2.gblog
                                 {
                                     if (database_dr["imageurl"].ToString() == "")
                                     {
-                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", "").Replace("$文章图片img$", "").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(Html_str));
+                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", "").Replace("$文章图片img$", "").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(templetEncoding));
                                     }
                                     else
                                     {
-                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", database_dr["imageurl"].ToString()).Replace("$文章图片img$", @"<img alt=""" + database_dr["title"].ToString() + @""" src=""" + database_dr["imageurl"].ToString() + @""" class=""vimg"" />").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(Html_str));
+                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", database_dr["imageurl"].ToString()).Replace("$文章图片img$", @"<img alt=""" + database_dr["title"].ToString() + @""" src=""" + database_dr["imageurl"].ToString() + @""" class=""vimg"" />").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(templetEncoding));
                                     }
                                     aid_strb.Append(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes + "<br />");
                                     txt_pages = Convert.ToInt32(database_dr["classpages"]);
@@ -240,11 +240,11 @@ namespace Gblog2.gblog
                                 {
                                     if (database_dr["imageurl"].ToString() == "")
                                     {
-                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", "").Replace("$文章图片img$", "").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(Html_str));
+                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", "").Replace("$文章图片img$", "").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(templetEncoding));
                                     }
                                     else
                                     {
-                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", database_dr["imageurl"].ToString()).Replace("$文章图片img$", @"<img alt=""" + database_dr["title"].ToString() + @""" src=""" + database_dr["imageurl"].ToString() + @""" class=""vimg"" />").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(Html_str));
+                                        File.WriteAllText(context.Server.MapPath(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes), str_list.Replace("$文章ID$", database_dr["ID"].ToString()).Replace("$文章标题$", database_dr["title"].ToString()).Replace("$文章作者$", database_dr["author"].ToString()).Replace("$文章日期$", database_dr["pubDate"].ToString()).Replace("$文章图片$", database_dr["imageurl"].ToString()).Replace("$文章图片img$", @"<img alt=""" + database_dr["title"].ToString() + @""" src=""" + database_dr["imageurl"].ToString() + @""" class=""vimg"" />").Replace("$文章标签$", database_dr["tags"].ToString()).Replace("$文章标签URL$", tag_strb.ToString()).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"">GBlog</a>").Replace("$文章内容$", database_dr["contents"].ToString()).Replace("$文章简介$", database_dr["description"].ToString()), Encoding.GetEncoding(templetEncoding));
                                     }
                                     aid_strb.Append(writepath + "/" + writename + database_dr["ID"].ToString() + "." + writetypes + "<br />");
                                 }//All (End)
@@ -285,7 +285,7 @@ namespace Gblog2.gblog
                             index_strb.Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"" target='_blank'>GBlog</a>");
                             // The raw list entries for the category are also saved under plugin,
                             // named by the raw class parameter.
-                            File.WriteAllText(context.Server.MapPath("plugin/class" + context.Request.QueryString["classs"] + ".html"), txt_strb.ToString(), System.Text.Encoding.GetEncoding(Html_str));
+                            File.WriteAllText(context.Server.MapPath("plugin/class" + context.Request.QueryString["classs"] + ".html"), txt_strb.ToString(), System.Text.Encoding.GetEncoding(templetEncoding));
                             doc.Load(context.Server.MapPath("plugin/plugin.xml"));
                             XmlNode pluginitems2 = doc.SelectSingleNode("plugins");
                             XmlNodeList pluginitemlist2 = pluginitems2.ChildNodes;
@@ -293,8 +293,8 @@ namespace Gblog2.gblog
                             {
                                 if (File.Exists(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText)))
                                 {
-                                    index_strb.Replace(xNodes.SelectSingleNode("pluginLabel").InnerText, File.ReadAllText(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText), Encoding.GetEncoding(Html_str)));
-                                    list_strb.Replace(xNodes.SelectSingleNode("pluginLabel").InnerText, File.ReadAllText(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText), Encoding.GetEncoding(Html_str)));
+                                    index_strb.Replace(xNodes.SelectSingleNode("pluginLabel").InnerText, File.ReadAllText(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText), Encoding.GetEncoding(templetEncoding)));
+                                    list_strb.Replace(xNodes.SelectSingleNode("pluginLabel").InnerText, File.ReadAllText(context.Server.MapPath(xNodes.SelectSingleNode("pluginPath").InnerText), Encoding.GetEncoding(templetEncoding)));
                                 } //End
                             }
                             /*替换导航按钮 START*/
@@ -311,11 +311,11 @@ namespace Gblog2.gblog
                             else
                             {
                                 //这里要考虑修改的是首页还是中间的页码,查找返回的标志类型
-                                list_strb.Replace("$文章列表$", txt_strb.ToString()).Replace("$列表分页$", pagelist_URL).Replace("$列表信息$", File.ReadAllText(context.Server.MapPath("plugin/class_" + classid + "_info.html"), Encoding.GetEncoding(Html_str))).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"" target='_blank'>GBlog</a>");
+                                list_strb.Replace("$文章列表$", txt_strb.ToString()).Replace("$列表分页$", pagelist_URL).Replace("$列表信息$", File.ReadAllText(context.Server.MapPath("plugin/class_" + classid + "_info.html"), Encoding.GetEncoding(templetEncoding))).Replace("$程序版本$", @"<a href=""http://www.blogmaker.example/"" target='_blank'>GBlog</a>");
                             }
                             // This writes the numbered list page for txt_pages, for example index3
                             // plus the configured extension.
-                            File.WriteAllText(context.Server.MapPath(writepath + "/index" + txt_pages + "." + writetypes), list_strb.ToString(), Encoding.GetEncoding(Html_str));
+                            File.WriteAllText(context.Server.MapPath(writepath + "/index" + txt_pages + "." + writetypes), list_strb.ToString(), Encoding.GetEncoding(templetEncoding));
                             context.Response.Write(writepath + "/index" + txt_pages + "." + writetypes + "<br />");
                             // This turns the "next" link into plain text after the numbered page
                             // is saved. The category index and the next-numbered file written
@@ -326,13 +326,13 @@ namespace Gblog2.gblog
                             // numbered page.
                             if (context.Request.QueryString["all"] != "y" && context.Request.QueryString["edit"] != "y")
                             {
-                                File.WriteAllText(context.Server.MapPath(writepath + "/index." + writetypes), list_strb.ToString(), Encoding.GetEncoding(Html_str));
+                                File.WriteAllText(context.Server.MapPath(writepath + "/index." + writetypes), list_strb.ToString(), Encoding.GetEncoding(templetEncoding));
                                 context.Response.Write(writepath + "/index." + writetypes + "<br />");
                                 // The front page goes to the site root, not under writepath.
-                                File.WriteAllText(context.Server.MapPath("/index." + writetypes), index_strb.ToString(), Encoding.GetEncoding(Html_str));
+                                File.WriteAllText(context.Server.MapPath("/index." + writetypes), index_strb.ToString(), Encoding.GetEncoding(templetEncoding));
                                 // This writes index(txt_pages+1) with the same content as the
                                 // category index. With txt_pages 3 that file is index4.
-                                File.WriteAllText(context.Server.MapPath(writepath + "/index" + (txt_pages + 1).ToString() + "." + writetypes), list_strb.ToString(), Encoding.GetEncoding(Html_str));
+                                File.WriteAllText(context.Server.MapPath(writepath + "/index" + (txt_pages + 1).ToString() + "." + writetypes), list_strb.ToString(), Encoding.GetEncoding(templetEncoding));
                                 context.Response.Write("/index." + writetypes + "<br />");
                             }//All
                             context.Response.Write(@"<a href=""" + writepath + "/index." + writetypes + @""" target=""_blank"">分类首页</a> <a href=""/index." + writetypes + @""" target=""_blank"">网站首页</a> <a href=""Gmadd.aspx"">继续添加</a>");

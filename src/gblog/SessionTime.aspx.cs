@@ -10,8 +10,8 @@ namespace Gblog2.gblog
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            Object IsSession = ConfigurationManager.AppSettings["GxmlUser"];
-            if (!object.Equals(Session["Username"], IsSession))
+            Object username = ConfigurationManager.AppSettings["GxmlUser"];
+            if (!object.Equals(Session["Username"], username))
             {
                 Response.Redirect("Glogin.aspx");
                 return;
